@@ -1,0 +1,24 @@
+using BELNEZA.OfficeOper.Interface;
+using BELNEZA.Report.DataModel;
+using BELNEZA.Report.Environment;
+
+namespace BELNEZA.Report.Interface
+{
+    public interface IMethod
+    {
+        /// <summary>
+        /// 附采用附加数据源
+        /// </summary>
+        bool AttachDS(BasReportData dataSource);
+
+        /// <summary>
+        /// 执行方法
+        /// </summary>
+        bool Execute();
+    }
+
+    public interface IExcelMethod:IMethod
+    {
+        ICell GetAttachCell();
+    }
+}
