@@ -21,4 +21,8 @@ namespace BELNEZA.Report.Interface
     {
         ICell GetAttachCell();
     }
+
+    public interface IWordMethod:IMethod
+    {
+    }
 }
