@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using BELNEZA.OfficeOper.Interface;
 using BELNEZA.OfficeOper.Excel;
+using BELNEZA.OfficeOper.Word;
 
 namespace BELNEZA.OfficeOper
 {
@@ -22,6 +23,8 @@ namespace BELNEZA.OfficeOper
                     case ".xls":
                     case ".xlsx":
                         return new ExcelOper(filePath);
+                    case ".docx":
+                        return new WordOper(filePath);
                     default:
                         return null;
                 }
