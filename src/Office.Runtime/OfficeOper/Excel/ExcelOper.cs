@@ -148,7 +148,7 @@ namespace BELNEZA.OfficeOper.Excel
             {
                 m_sheet.ShiftRows(rowIndex, m_sheet.LastRowNum, count, true, false);
             }
-            NRow format = (formatRow as ExcelRow)?.Row;
+            NRow format = (formatRow as ExcelRow)?.m_row;
             for (int i = rowIndex; i < rowIndex + count; i++)
             {
                 NRow row = m_sheet.CreateRow(i);
@@ -170,17 +170,17 @@ namespace BELNEZA.OfficeOper.Excel
     public class ExcelRow : Interface.IRow
     {
         private ExcelOper m_oper;
-        internal NRow Row;
+        internal NRow m_row;
 
         public ExcelRow(ExcelOper oper, NRow row)
         {
             m_oper = oper;
-            Row = row;
+            m_row = row;
         }
 
         public bool SetValue(int columnIndex, object value)
         {
-            NCell cell = Row.GetCell(columnIndex) ?? Row.CreateCell(columnIndex);
+            NCell cell = m_row.GetCell(columnIndex) ?? m_row.CreateCell(columnIndex);
             return m_oper.WriteCell(cell, value);
         }
     }
