@@ -132,7 +132,9 @@ namespace BELNEZA.Report.Tests
         [Theory]
         [InlineData("[Value=Name]")]
         [InlineData("[Method=Excel_FillKey]")]
-        public void TryParseMethodRefusesIncompleteMarker(string source)
+        [InlineData("a] [Method=Excel_FillKey Value=Name")]
+        [InlineData("[Value=Name Method=Excel_FillKey]")]
+        public void TryParseMethodRefusesMalformedMarker(string source)
         {
             string method, name, value;
             int start, end;

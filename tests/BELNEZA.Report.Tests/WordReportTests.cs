@@ -6,6 +6,8 @@ using System.Linq;
 using System.Xml.Linq;
 using NPOI.OpenXmlFormats.Dml.WordProcessing;
 using NPOI.XWPF.UserModel;
+using BELNEZA.OfficeOper;
+using BELNEZA.OfficeOper.Interface;
 using BELNEZA.Report.DataModel;
 using Xunit;
 
@@ -50,6 +52,28 @@ namespace BELNEZA.Report.Tests
             string before = DateTime.Now.ToLongDateString();
             string text = ExportShippedTemplate(WordData()).Paragraphs[1].Text;
             Assert.Contains(text, new[] { "Date: " + before, "Date: " + DateTime.Now.ToLongDateString() });
+        }
+
+        //时间参数为数据键，或为显示方式加偏移时，取绑定的时间
+        [Theory]
+        [InlineData("ReportDate", "ReportDate", "G")]
+        [InlineData("LongDate|1.00:00:00", "LongDate", "D")]
+        public void FillTimeShowsBoundTime(string param, string key, string format)
+        {
+            string templatePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".docx");
+            File.Copy(ExcelReportTests.TemplatePath("report.docx"), templatePath);
+            IWordOper oper = (IWordOper)OfficeFactory.Instance.OpenFile(templatePath, OperType.OleIml32Oper);
+            oper.GetAllBookmarks().Single(mark => mark.GetMarkText().Contains("Word_FillTime")).SetMarkText("[Method=Word_FillTime Value=" + param + "]");
+            oper.Save();
+
+            RepMemoryData data = WordData();
+            DateTime bound = new DateTime(2020, 1, 2, 3, 4, 5);
+            data.KeyMap[key] = bound;
+            string outPath = ExcelReportTests.Export(templatePath, Guid.NewGuid().ToString("N") + ".docx", data);
+            using (FileStream stream = File.OpenRead(outPath))
+            {
+                Assert.Equal("Date: " + bound.ToString(format), new XWPFDocument(stream).Paragraphs[1].Text);
+            }
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace BELNEZA.Report.Method
             value = "";
             startPos = source.IndexOf('[');
             endPos = source.IndexOf(']');
-            if (startPos < 0 || endPos < 0)
+            if (startPos < 0 || endPos < startPos)
             {
                 return false;
             }
@@ -62,7 +62,7 @@ namespace BELNEZA.Report.Method
             int methodNameStartIndex, methodNameValueIndex;
             methodNameStartIndex = method.IndexOf(METHOD_NAME, StringComparison.OrdinalIgnoreCase);
             methodNameValueIndex = method.IndexOf(METHOD_VALUE, StringComparison.OrdinalIgnoreCase);
-            if (methodNameStartIndex < 0 || methodNameValueIndex < 0)
+            if (methodNameStartIndex < 0 || methodNameValueIndex < methodNameStartIndex)
             {
                 return false;
             }

@@ -67,10 +67,7 @@ namespace BELNEZA.Report.Method.Word
                 {
                     m_timeMode = TimeDispMode.All;
                 }
-                else
-                {
-                    m_key = initValue;
-                }
+                m_key = paramArr[0].Trim();
             }
             if (paramArr.Length > 1)
             {
