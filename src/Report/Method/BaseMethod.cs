@@ -138,7 +138,7 @@ namespace BELNEZA.Report.Method
     }
     public class WordMethod : BaseMethod, IWordMethod, IMethod
     {
-        protected IWordOper m_excelOper;
+        protected IWordOper m_wordOper;
 
         public WordMethod(string methodString,
                           MethodType methodType,
@@ -148,7 +148,7 @@ namespace BELNEZA.Report.Method
                           IOfficeOper officeOper)
             : base(methodString, methodType, value, strStartPos, strEndPos, officeOper)
         {
-            m_excelOper = officeOper as IWordOper;
+            m_wordOper = officeOper as IWordOper;
         }
 
         public override bool Execute()
