@@ -130,7 +130,7 @@ namespace BELNEZA.Report.Method.Excel
             string outputkey = "";
             string cValue = "";
             double sSumValue = 0;
-            double sMaxValue = 0;
+            double sItemValue = 0;
             Dictionary<string, List<DataRow>> orderDictionary = new Dictionary<string, List<DataRow>>();
             foreach (var item in inputData)
             {
@@ -174,9 +174,9 @@ namespace BELNEZA.Report.Method.Excel
                     sSumValue = 0;
                     foreach (var itemval in order.Value)
                     {
-                        if (double.TryParse(itemval[SumColumn].ToString(), out sMaxValue))
+                        if (double.TryParse(itemval[SumColumn].ToString(), out sItemValue))
                         {
-                            sSumValue += sMaxValue;
+                            sSumValue += sItemValue;
                         }
                     }
                     retSB.Append(sSumValue);

@@ -33,13 +33,13 @@ namespace BELNEZA.Report.Method.Word
             {
                 return false;
             }
-            Image timeImage = value as Image;
-            if (timeImage == null)
+            Image image = value as Image;
+            if (image == null)
             {
                 return false;
             }
             m_attachBookmark.SetMarkText("");
-            m_attachBookmark.SetImage(timeImage, m_width, m_height);
+            m_attachBookmark.SetImage(image, m_width, m_height);
             return true;
         }
         protected override bool OnParseParam(string initValue)
