@@ -7,7 +7,7 @@ namespace BELNEZA.Report.Interface
     public interface IMethod
     {
         /// <summary>
-        /// 附采用附加数据源
+        /// 采用附加数据源
         /// </summary>
         bool AttachDS(BasReportData dataSource);
 

@@ -52,7 +52,7 @@ namespace BELNEZA.Report.Method.Word
             }
             else
             {
-                //如果指定了列，片区获取制定列
+                //如果指定了列，则获取指定列
                 foreach (string column in arrColumn)
                 {
                     if (table.Columns.Contains(column))
